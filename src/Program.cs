@@ -62,9 +62,9 @@ namespace MinimalGazeDataStream
             }
             else
             {
-                // A fractional argument is truncated by the (int) casts into an array size and
-                // modulus, while the loop bound and the divisor keep the fractional value.
-                total = Double.Parse(args[0]);
+                // A fractional argument is truncated to a whole count, which the array size, the
+                // modulus, the loop bound and the divisor all use.
+                total = (int)Double.Parse(args[0]);
             }
 
             //変数の宣言

@@ -21,6 +21,22 @@ public class ProgramTests
         return Process.Start(info);
     }
 
+    static string Run(string file, string args)
+    {
+        var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
+        var output = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return output;
+    }
+
+    static string Pointer() => Run("xdotool", "getmouselocation").Split(new[] { " screen" }, 0)[0];
+
+    static void WaitForPointer(string expected)
+    {
+        for (int i = 0; i < 100 && Pointer() != expected; i++) Thread.Sleep(100);
+        Assert.Equal(expected, Pointer());
+    }
+
     static void Exit(Process p)
     {
         p.StandardInput.WriteLine("exit");
@@ -35,5 +51,18 @@ public class ProgramTests
         Exit(p);
         Assert.Equal("Dpi_x = 144\nListening for gaze data, input 'exit' command to exit...\n30\nStartUp\n",
             p.StandardOutput.ReadToEnd());
+    }
+
+    [Theory]
+    [InlineData("2")]
+    [InlineData("2.5")]
+    public void MovesPointerToAverageOfLastPointsScaledByDpi(string count)
+    {
+        Run("xdotool", "mousemove 0 0");
+        var file = Path.GetTempFileName();
+        File.WriteAllText(file, "100 200\n300 400\n500 600\n700 800\n");
+        var p = Start(count, file);
+        WaitForPointer("x:900 y:1050");
+        Exit(p);
     }
 }
