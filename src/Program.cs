@@ -138,8 +138,7 @@ namespace MinimalGazeDataStream
                     //コマンド受信
                     while (true)
                     {
-                        // ReadLine returns null at the end of input, which matches no command, so
-                        // the loop keeps running until "exit" is typed.
+                        // ReadLine returns null at the end of input, which ends the loop as "exit" does.
                         string message = System.Console.ReadLine();
                         if (message == "mouse_on")
                         {
@@ -153,7 +152,7 @@ namespace MinimalGazeDataStream
                             System.Console.WriteLine("1");
                             
                         }
-                        else if (message == "exit")
+                        else if (message == "exit" || message == null)
                         {
                             break;
                         }

@@ -65,4 +65,37 @@ public class ProgramTests
         WaitForPointer("x:900 y:1050");
         Exit(p);
     }
+
+    [Fact]
+    public void MouseOffStopsAndMouseOnResumesFollowing()
+    {
+        var fifo = Path.GetTempFileName();
+        File.Delete(fifo);
+        Run("mkfifo", fifo);
+        var p = Start("1", fifo);
+        using (var gaze = new StreamWriter(fifo) { AutoFlush = true })
+        {
+            gaze.WriteLine("100 100\n200 200");
+            WaitForPointer("x:300 y:300");
+            while (p.StandardOutput.ReadLine() != "StartUp") { }
+            p.StandardInput.WriteLine("mouse_off\n\nmouse_of");
+            Assert.Equal("1", p.StandardOutput.ReadLine());
+            gaze.WriteLine("400 400");
+            Thread.Sleep(1000);
+            Assert.Equal("x:300 y:300", Pointer());
+            p.StandardInput.WriteLine("mouse_on");
+            Assert.Equal("0", p.StandardOutput.ReadLine());
+            gaze.WriteLine("600 600");
+            WaitForPointer("x:900 y:900");
+        }
+        Exit(p);
+    }
+
+    [Fact]
+    public void EndOfInputEnds()
+    {
+        var p = Start("");
+        p.StandardInput.Close();
+        Assert.True(p.WaitForExit(10000));
+    }
 }
