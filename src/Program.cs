@@ -62,9 +62,9 @@ namespace MinimalGazeDataStream
             }
             else
             {
-                // A fractional argument is truncated to a whole count, which the array size, the
-                // modulus, the loop bound and the divisor all use.
-                total = (int)Double.Parse(args[0]);
+                // A fractional argument is truncated to a whole count, and a count below one is taken
+                // as one; the array size, the modulus, the loop bound and the divisor all use it.
+                total = Math.Max(1, (int)Double.Parse(args[0]));
             }
 
             //変数の宣言
