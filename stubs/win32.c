@@ -2,6 +2,9 @@
    is the X display, and its pixels per inch come from its size in pixels and in millimetres. */
 #include <X11/Xlib.h>
 
+#define LOGPIXELSX 88
+#define LOGPIXELSY 90
+
 int SetProcessDPIAware(void) { return 1; }
 
 void *GetWindowDC(void *hwnd) { return XOpenDisplay(NULL); }
@@ -12,7 +15,7 @@ int GetDeviceCaps(void *hdc, int index)
 {
     Display *d = hdc;
     int s = DefaultScreen(d);
-    if (index == 88) return (int)(DisplayWidth(d, s) * 25.4 / DisplayWidthMM(d, s) + 0.5);
-    if (index == 90) return (int)(DisplayHeight(d, s) * 25.4 / DisplayHeightMM(d, s) + 0.5);
+    if (index == LOGPIXELSX) return (int)(DisplayWidth(d, s) * 25.4 / DisplayWidthMM(d, s) + 0.5);
+    if (index == LOGPIXELSY) return (int)(DisplayHeight(d, s) * 25.4 / DisplayHeightMM(d, s) + 0.5);
     return 0;
 }

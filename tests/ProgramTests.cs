@@ -29,7 +29,7 @@ public class ProgramTests
         return output;
     }
 
-    static string Pointer() => Run("xdotool", "getmouselocation").Split(new[] { " screen" }, 0)[0];
+    static string Pointer() => Run("xdotool", "getmouselocation").Split(new[] { " screen" }, StringSplitOptions.None)[0];
 
     static void WaitForPointer(string expected)
     {
